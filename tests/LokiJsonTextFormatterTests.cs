@@ -95,9 +95,9 @@ public class LokiJsonTextFormatterTests
 	public void NestedValuesAreWrittenAtAnyDepth()
 	{
 		JsonElement json = Parse(Log(new LokiJsonTextFormatter(), logger => logger
-			.ForContext("Deep", new Dictionary<int, object> { [7] = new { Items = new object[] { new[] { 1.5f }, true } } }, destructureObjects: true)
+			.ForContext("Deep", new Dictionary<int, object> { [7] = new { Items = new object[] { new[] { 1.5f, float.NaN }, true } } }, destructureObjects: true)
 			.Information("x")));
-		Assert.Equal("{\"7\":{\"Items\":[[1.5],true]}}", json.GetProperty("Deep").GetRawText());
+		Assert.Equal("{\"7\":{\"Items\":[[1.5,\"NaN\"],true]}}", json.GetProperty("Deep").GetRawText());
 	}
 
 	[Fact]

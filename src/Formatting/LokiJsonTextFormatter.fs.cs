@@ -103,8 +103,9 @@ namespace Formatting
 						return;
 					}
 					// Float is widened to double before writing, so the output may show extra
-					// digits of the binary value, e.g. 0.1f prints as 0.10000000149011612.
-					case float f:
+					// digits of the binary value, e.g. 0.1f prints as 0.10000000149011612. NaN and
+					// infinity fall through to their ToString text, as for double.
+					case float f when float.IsFinite(f):
 					{
 						writer.WriteNumberValue((double)f);
 						return;
