@@ -55,8 +55,7 @@ namespace Formatting
 		/// </summary>
 		internal static void WriteScalar(Utf8JsonWriter writer, LogEventPropertyValue value, Unit unitVar)
 		{
-			ScalarValue scalarValue = (ScalarValue)value;
-			object value2 = scalarValue.Value;
+			object value2 = ((ScalarValue)value).Value;
 			if (value2 != null)
 			{
 				switch (value2)
@@ -69,12 +68,12 @@ namespace Formatting
 					// Small integer types widen to int, so they are written as plain JSON numbers.
 					case byte b2:
 					{
-						writer.WriteNumberValue((int)b2);
+						writer.WriteNumberValue(b2);
 						return;
 					}
 					case short s:
 					{
-						writer.WriteNumberValue((int)s);
+						writer.WriteNumberValue(s);
 						return;
 					}
 					case int i:
@@ -89,7 +88,7 @@ namespace Formatting
 					}
 					case ushort s2:
 					{
-						writer.WriteNumberValue((int)s2);
+						writer.WriteNumberValue(s2);
 						return;
 					}
 					case uint i2:
