@@ -55,10 +55,10 @@ namespace Formatting
 		/// </summary>
 		internal static void WriteScalar(Utf8JsonWriter writer, LogEventPropertyValue value, Unit unitVar)
 		{
-			object value2 = ((ScalarValue)value).Value;
-			if (value2 != null)
+			object scalar = ((ScalarValue)value).Value;
+			if (scalar != null)
 			{
-				switch (value2)
+				switch (scalar)
 				{
 					case bool b:
 					{
@@ -66,9 +66,9 @@ namespace Formatting
 						return;
 					}
 					// Small integer types widen to int, so they are written as plain JSON numbers.
-					case byte b2:
+					case byte by:
 					{
-						writer.WriteNumberValue(b2);
+						writer.WriteNumberValue(by);
 						return;
 					}
 					case short s:
@@ -86,14 +86,14 @@ namespace Formatting
 						writer.WriteNumberValue(l);
 						return;
 					}
-					case ushort s2:
+					case ushort us:
 					{
-						writer.WriteNumberValue(s2);
+						writer.WriteNumberValue(us);
 						return;
 					}
-					case uint i2:
+					case uint ui:
 					{
-						writer.WriteNumberValue(i2);
+						writer.WriteNumberValue(ui);
 						return;
 					}
 					case ulong u:
@@ -121,9 +121,9 @@ namespace Formatting
 						writer.WriteStringValue(d.ToString());
 						return;
 					}
-					case decimal num:
+					case decimal m:
 					{
-						writer.WriteNumberValue(num);
+						writer.WriteNumberValue(m);
 						return;
 					}
 					// Guid, DateTime and DateTimeOffset use the writer's own string formats rather
@@ -146,7 +146,7 @@ namespace Formatting
 				}
 				// Any other type falls back to its ToString text, which depends on the current
 				// culture.
-				writer.WriteStringValue(value2.ToString());
+				writer.WriteStringValue(scalar.ToString());
 				return;
 			}
 			writer.WriteNullValue();
